@@ -575,6 +575,7 @@ namespace Peldaria
 			FontFamily fontFamily = new FontFamily(facename);
 			this.EmHeight = fontFamily.GetEmHeight(style);
 			this.Ascent = fontFamily.GetCellAscent(style);
+			this.Descent = fontFamily.GetCellDescent(style);
 			this.LineSpacing = fontFamily.GetLineSpacing(style);
 			// Sets CurrentSize to PixelHeight*Ascent/EmHeight. The ratio field is then set
 			// directly to 1, so CurrentSize keeps this value until Ratio is assigned again.
