@@ -1,0 +1,26 @@
+using System.Diagnostics;
+using Xunit;
+
+namespace Peldaria.Tests
+{
+	/// <summary>
+	/// PeldariaInput with keys held on the X display through xdotool.
+	/// </summary>
+	public class InputTests
+	{
+		[Theory]
+		[InlineData("Up", true, false, false, false)]
+		[InlineData("KP_2", false, true, false, false)]
+		[InlineData("Left", false, false, true, false)]
+		[InlineData("KP_6", false, false, false, true)]
+		public void UpdateReportsTheHeldDirectionAndNoOther(string key, bool up, bool down, bool left, bool right)
+		{
+			PeldariaInput input = new PeldariaInput();
+			Process.Start("xdotool", "keydown " + key).WaitForExit();
+			PeldariaInput.Pad pad = input.Update();
+			Process.Start("xdotool", "keyup " + key).WaitForExit();
+			Assert.Equal(new bool[] { up, down, left, right }, new bool[] { pad.up, pad.down, pad.left, pad.right });
+			Assert.False(input.Update().up || input.Update().down);
+		}
+	}
+}

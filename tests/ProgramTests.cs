@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Drawing;
+using Xunit;
+
+namespace Peldaria.Tests
+{
+	/// <summary>
+	/// Peldaria.exe itself, run in a folder that holds a sheet or does not.
+	/// </summary>
+	public class ProgramTests : WindowTest
+	{
+		private static Bitmap Sheet(Color tile)
+		{
+			Bitmap sheet = new Bitmap(352, 384);
+			using (Graphics graphics = Graphics.FromImage(sheet))
+			{
+				graphics.Clear(Color.Magenta);
+				for (int i = 0; i < 132; i++)
+				{
+					graphics.FillRectangle(new SolidBrush(tile), i % 11 * 32 + 4, i / 11 * 32 + 4, 24, 24);
+				}
+			}
+			return sheet;
+		}
+		/// <summary>
+		/// Starts the program with the sheet and reads its window twice, two seconds apart.
+		/// </summary>
+		private static Bitmap[] Run(Bitmap sheet)
+		{
+			using (Process program = StartProgram(Folder(sheet)))
+			{
+				try
+				{
+					string window;
+					return new Bitmap[] { ProgramShot(out window), ProgramShot(out window) };
+				}
+				finally
+				{
+					program.Kill();
+				}
+			}
+		}
+		[Fact]
+		public void StartOpensThe640By480WindowAndClosingItEndsWithExitCode0()
+		{
+			using (Process program = StartProgram(Folder(Sheet(Color.Red))))
+			{
+				string window;
+				ProgramShot(out window);
+				Assert.Contains("WIDTH=640\nHEIGHT=480", Xdotool("getwindowgeometry --shell " + window));
+				Xdotool("windowclose " + window);
+				Assert.True(program.WaitForExit(10000));
+				Assert.Equal(0, program.ExitCode);
+			}
+		}
+		[Fact]
+		public void MissingSheetShowsTheErrorAndExitsAfterOk()
+		{
+			using (Process program = StartProgram(Folder(null)))
+			{
+				string ok = Xdotool("search --sync --name \"^OK$\"");
+				Assert.False(program.HasExited);
+				Xdotool("mousemove --window " + ok + " 10 10 click 1");
+				Assert.True(program.WaitForExit(10000));
+			}
+		}
+		[Fact]
+		public void TileFieldDrawsKeyedTilesThatScrollOverTheBackground()
+		{
+			Bitmap[] shots = Run(Sheet(Color.Red));
+			Rectangle lowerHalf = new Rectangle(0, 240, 640, 240);
+			Func<Color, bool> red = c => c.ToArgb() == Color.Red.ToArgb();
+			Assert.True(Count(shots[0], lowerHalf, red) > 10000);
+			Assert.True(Count(shots[0], lowerHalf, c => c.R < 200 && c.G < 200) > 10000);
+			Assert.Equal(0, Count(shots[0], lowerHalf, c => c.ToArgb() == Color.Magenta.ToArgb()));
+			Func<Bitmap, IEnumerable<int>> redInRow = shot => Enumerable.Range(0, 640).Where(x => red(shot.GetPixel(x, 400)));
+			Assert.NotEqual(redInRow(shots[0]), redInRow(shots[1]));
+		}
+		[Fact]
+		public void OverlayDarkensTheTopHalfAndWritesTwoColumns()
+		{
+			Bitmap shot = Run(Sheet(Color.Magenta))[0];
+			Func<Color, bool> white = c => c.ToArgb() == Color.White.ToArgb();
+			Assert.True(Count(shot, new Rectangle(0, 0, 200, 90), white) > 500);
+			Assert.True(Count(shot, new Rectangle(0, 100, 200, 70), white) > 500);
+			Assert.True(Count(shot, new Rectangle(300, 100, 300, 100), white) > 500);
+			Assert.Equal(0, Count(shot, new Rectangle(200, 100, 100, 100), white));
+			Assert.True(shot.GetPixel(630, 230).R < shot.GetPixel(630, 400).R);
+		}
+	}
+}
