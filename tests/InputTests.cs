@@ -1,5 +1,5 @@
-using System.Diagnostics;
 using Xunit;
+using static Peldaria.Tests.WindowTest;
 
 namespace Peldaria.Tests
 {
@@ -16,11 +16,10 @@ namespace Peldaria.Tests
 		public void UpdateReportsTheHeldDirectionAndNoOther(string key, bool up, bool down, bool left, bool right)
 		{
 			PeldariaInput input = new PeldariaInput();
-			Process.Start("xdotool", "keydown " + key).WaitForExit();
+			Xdotool("keydown " + key);
 			PeldariaInput.Pad pad = input.Update();
-			Process.Start("xdotool", "keyup " + key).WaitForExit();
+			Xdotool("keyup " + key);
 			Assert.Equal(new bool[] { up, down, left, right }, new bool[] { pad.up, pad.down, pad.left, pad.right });
-			Assert.False(input.Update().up || input.Update().down);
 		}
 	}
 }

@@ -1,16 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using Xunit;
+using static Peldaria.Tests.WindowTest;
 
 namespace Peldaria.Tests
 {
 	/// <summary>
-	/// Peldaria.exe itself, run in a folder that holds a sheet or does not.
+	/// Peldaria.exe itself, run in a new folder that holds a sheet or does not.
 	/// </summary>
-	public class ProgramTests : WindowTest
+	public class ProgramTests
 	{
 		private static Bitmap Sheet(Color tile)
 		{
@@ -25,28 +28,50 @@ namespace Peldaria.Tests
 			}
 			return sheet;
 		}
-		/// <summary>
-		/// Starts the program with the sheet and reads its window twice, two seconds apart.
-		/// </summary>
-		private static Bitmap[] Run(Bitmap sheet)
+		private static void Run(Bitmap sheet, Action<Process> check)
 		{
-			using (Process program = StartProgram(Folder(sheet)))
+			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(folder);
+			if (sheet != null)
+			{
+				sheet.Save(Path.Combine(folder, "ff1jobs.png"));
+			}
+			using (Process program = Process.Start(new ProcessStartInfo("mono", "\"" + typeof(Peldaria).Assembly.Location + "\"") { WorkingDirectory = folder, UseShellExecute = false }))
 			{
 				try
 				{
-					string window;
-					return new Bitmap[] { ProgramShot(out window), ProgramShot(out window) };
+					check(program);
 				}
 				finally
 				{
-					program.Kill();
+					if (!program.HasExited)
+					{
+						program.Kill();
+					}
 				}
 			}
+		}
+		/// <summary>
+		/// Waits for the program's window and a few drawn frames, then reads the window back.
+		/// </summary>
+		private static Bitmap ProgramShot(out string window)
+		{
+			window = Xdotool("search --sync --name \"^Peldaria App$\"");
+			Thread.Sleep(2000);
+			string[] geometry = Xdotool("getwindowgeometry --shell " + window).Split('\n');
+			return Shot(new Point(int.Parse(geometry[1].Substring(2)), int.Parse(geometry[2].Substring(2))));
+		}
+		private static Bitmap[] TwoShots(Bitmap sheet)
+		{
+			Bitmap[] shots = new Bitmap[2];
+			string window;
+			Run(sheet, program => { shots[0] = ProgramShot(out window); shots[1] = ProgramShot(out window); });
+			return shots;
 		}
 		[Fact]
 		public void StartOpensThe640By480WindowAndClosingItEndsWithExitCode0()
 		{
-			using (Process program = StartProgram(Folder(Sheet(Color.Red))))
+			Run(Sheet(Color.Red), program =>
 			{
 				string window;
 				ProgramShot(out window);
@@ -54,23 +79,24 @@ namespace Peldaria.Tests
 				Xdotool("windowclose " + window);
 				Assert.True(program.WaitForExit(10000));
 				Assert.Equal(0, program.ExitCode);
-			}
+			});
 		}
 		[Fact]
 		public void MissingSheetShowsTheErrorAndExitsAfterOk()
 		{
-			using (Process program = StartProgram(Folder(null)))
+			Run(null, program =>
 			{
 				string ok = Xdotool("search --sync --name \"^OK$\"");
 				Assert.False(program.HasExited);
 				Xdotool("mousemove --window " + ok + " 10 10 click 1");
 				Assert.True(program.WaitForExit(10000));
-			}
+				Assert.Equal(0, program.ExitCode);
+			});
 		}
 		[Fact]
 		public void TileFieldDrawsKeyedTilesThatScrollOverTheBackground()
 		{
-			Bitmap[] shots = Run(Sheet(Color.Red));
+			Bitmap[] shots = TwoShots(Sheet(Color.Red));
 			Rectangle lowerHalf = new Rectangle(0, 240, 640, 240);
 			Func<Color, bool> red = c => c.ToArgb() == Color.Red.ToArgb();
 			Assert.True(Count(shots[0], lowerHalf, red) > 10000);
@@ -82,7 +108,7 @@ namespace Peldaria.Tests
 		[Fact]
 		public void OverlayDarkensTheTopHalfAndWritesTwoColumns()
 		{
-			Bitmap shot = Run(Sheet(Color.Magenta))[0];
+			Bitmap shot = TwoShots(Sheet(Color.Magenta))[0];
 			Func<Color, bool> white = c => c.ToArgb() == Color.White.ToArgb();
 			Assert.True(Count(shot, new Rectangle(0, 0, 200, 90), white) > 500);
 			Assert.True(Count(shot, new Rectangle(0, 100, 200, 70), white) > 500);
