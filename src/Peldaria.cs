@@ -404,6 +404,12 @@ namespace Peldaria
 			while (peldariaForm.Created)
 			{
 				double now = (double)Environment.TickCount;
+				// TickCount wraps to a negative value after about 24.9 days. The steps then start again
+				// from the new count, or the loop would only sleep from then on.
+				if (now < nextFrame - (double)frameInterval)
+				{
+					nextFrame = now;
+				}
 				// Input and state advance on every due step. When early, the loop sleeps 1 ms
 				// instead of spinning.
 				if (now >= nextFrame)
@@ -452,7 +458,7 @@ namespace Peldaria
 									// The row is picked from 0..10 by tile position, and the
 									// column from frames 0, 2 or 4, changing every 64 ms. The
 									// largest index is 10*11+4=114, which stays under 132.
-									int index = ((k * 5 + j) % 11) * 11 + animFrames[(tick / 64 + k) % 4];
+									int index = ((k * 5 + j) % 11) * 11 + animFrames[(tick / 64 + k) & 3];
 									// Each tile scrolls left at its own speed, and the divisor is
 									// always at least 8. Adding 640 before the last modulo keeps
 									// px non-negative, because C# % can return a negative value.
@@ -477,7 +483,7 @@ namespace Peldaria
 						drawTimeSum += drawTime;
 						// About once a second, publishes the frame count and the summed draw time,
 						// then resets both.
-						if (Environment.TickCount >= lastFpsTick + 1000)
+						if ((uint)(Environment.TickCount - lastFpsTick) >= 1000)
 						{
 							lastFpsTick = Environment.TickCount;
 							fps = frameCount;

@@ -28,7 +28,10 @@ namespace Peldaria.Tests
 			}
 			return sheet;
 		}
-		private static void Run(Bitmap sheet, Action<Process> check)
+		/// <summary>
+		/// With a clock, the program runs under libfaketime, from that UTC time on.
+		/// </summary>
+		private static void Run(Bitmap sheet, Action<Process> check, string clock = null)
 		{
 			string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 			Directory.CreateDirectory(folder);
@@ -36,7 +39,14 @@ namespace Peldaria.Tests
 			{
 				sheet.Save(Path.Combine(folder, "ff1jobs.png"));
 			}
-			using (Process program = Process.Start(new ProcessStartInfo("mono", "\"" + typeof(Peldaria).Assembly.Location + "\"") { WorkingDirectory = folder, UseShellExecute = false }))
+			ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + typeof(Peldaria).Assembly.Location + "\"") { WorkingDirectory = folder, UseShellExecute = false };
+			if (clock != null)
+			{
+				start.EnvironmentVariables["LD_PRELOAD"] = "/usr/lib/x86_64-linux-gnu/faketime/libfaketime.so.1";
+				start.EnvironmentVariables["FAKETIME"] = "@" + clock;
+				start.EnvironmentVariables["TZ"] = "UTC";
+			}
+			using (Process program = Process.Start(start))
 			{
 				try
 				{
@@ -60,6 +70,10 @@ namespace Peldaria.Tests
 			Thread.Sleep(2000);
 			string[] geometry = Xdotool("getwindowgeometry --shell " + window).Split('\n');
 			return Shot(new Point(int.Parse(geometry[1].Substring(2)), int.Parse(geometry[2].Substring(2))));
+		}
+		private static IEnumerable<int> RedInRow(Bitmap shot)
+		{
+			return Enumerable.Range(0, 640).Where(x => shot.GetPixel(x, 400).ToArgb() == Color.Red.ToArgb());
 		}
 		private static Bitmap[] TwoShots(Bitmap sheet)
 		{
@@ -98,12 +112,19 @@ namespace Peldaria.Tests
 		{
 			Bitmap[] shots = TwoShots(Sheet(Color.Red));
 			Rectangle lowerHalf = new Rectangle(0, 240, 640, 240);
-			Func<Color, bool> red = c => c.ToArgb() == Color.Red.ToArgb();
-			Assert.True(Count(shots[0], lowerHalf, red) > 10000);
+			Assert.True(Count(shots[0], lowerHalf, c => c.ToArgb() == Color.Red.ToArgb()) > 10000);
 			Assert.True(Count(shots[0], lowerHalf, c => c.R < 200 && c.G < 200) > 10000);
 			Assert.Equal(0, Count(shots[0], lowerHalf, c => c.ToArgb() == Color.Magenta.ToArgb()));
-			Func<Bitmap, IEnumerable<int>> redInRow = shot => Enumerable.Range(0, 640).Where(x => red(shot.GetPixel(x, 400)));
-			Assert.NotEqual(redInRow(shots[0]), redInRow(shots[1]));
+			Assert.NotEqual(RedInRow(shots[0]), RedInRow(shots[1]));
+		}
+		[Fact]
+		public void TileFieldGoesOnScrollingWhenTheTickCountWrapsPastIntMaxValue()
+		{
+			// Environment.TickCount wraps 3.6 s after this clock starts: both compared shots come after that.
+			Bitmap[] shots = new Bitmap[2];
+			string window;
+			Run(Sheet(Color.Red), program => { ProgramShot(out window); shots[0] = ProgramShot(out window); shots[1] = ProgramShot(out window); }, "1970-01-25 20:31:20");
+			Assert.NotEqual(RedInRow(shots[0]), RedInRow(shots[1]));
 		}
 		[Fact]
 		public void OverlayDarkensTheTopHalfAndWritesTwoColumns()
