@@ -132,6 +132,7 @@ namespace Peldaria
 		public void EndGraphics()
 		{
 			this.backbuffer.ReleaseGraphics();
+			this.backbuffer.Dispose();
 		}
 		/// <summary>
 		/// (x, y) is the top-left corner here, unlike DrawSprite, where it is the centre. With a
@@ -637,6 +638,7 @@ namespace Peldaria
 			graphics.DrawString(text, this.font, PeldariaFont.WhiteBrush, (float)(-(float)rectangle.X), (float)(-(float)rectangle.Y));
 			graphics.Dispose();
 			Sprite sprite = new Sprite(bitmap, 0, 0, rectangle.Width, rectangle.Height);
+			bitmap.Dispose();
 			this.cacheCount++;
 			this.cache[ch] = sprite;
 			return sprite;

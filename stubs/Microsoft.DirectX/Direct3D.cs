@@ -113,6 +113,12 @@ namespace Microsoft.DirectX.Direct3D
 		{
 			this.graphics.Dispose();
 		}
+		/// <summary>
+		/// The bitmap is the device's back buffer, which outlives this surface: there is nothing to release.
+		/// </summary>
+		public void Dispose()
+		{
+		}
 	}
 
 	public class Device
