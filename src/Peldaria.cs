@@ -61,12 +61,11 @@ namespace Peldaria
 			// Quads are drawn with either winding, depending on rotation, so culling is off.
 			renderState.CullMode = Microsoft.DirectX.Direct3D.Cull.None;
 			renderState.Lighting = false;
-			Microsoft.DirectX.Direct3D.RenderStateManager renderState2 = this.dev.RenderState;
 			// Standard alpha blending. Colour-keyed sprite pixels and low-alpha fills blend over
 			// what is already drawn.
-			renderState2.AlphaBlendEnable = true;
-			renderState2.SourceBlend = Microsoft.DirectX.Direct3D.Blend.SourceAlpha;
-			renderState2.DestinationBlend = Microsoft.DirectX.Direct3D.Blend.InvSourceAlpha;
+			renderState.AlphaBlendEnable = true;
+			renderState.SourceBlend = Microsoft.DirectX.Direct3D.Blend.SourceAlpha;
+			renderState.DestinationBlend = Microsoft.DirectX.Direct3D.Blend.InvSourceAlpha;
 			this.dev.SetTextureStageState(0, Microsoft.DirectX.Direct3D.TextureStageStates.AlphaOperation, 4);
 			this.dev.SetTextureStageState(0, Microsoft.DirectX.Direct3D.TextureStageStates.AlphaArgument1, 2);
 			this.dev.SetTextureStageState(0, Microsoft.DirectX.Direct3D.TextureStageStates.AlphaArgument2, 1);
@@ -188,8 +187,8 @@ namespace Peldaria
 		{
 			rad += 0.78539816339744828;
 			size *= this.Sin45Degree;
-			float sinOffset = (float)(Math.Sin(rad) * (double)size);
-			float cosOffset = (float)(Math.Cos(rad) * (double)size);
+			float sinOffset = (float)(Math.Sin(rad) * size);
+			float cosOffset = (float)(Math.Cos(rad) * size);
 			int argb = color.ToArgb();
 			this.Vert(0, x - sinOffset, y - cosOffset, 0f, tu, tv, 1f, argb);
 			this.Vert(1, x + cosOffset, y - sinOffset, 0f, tu + tw, tv, 1f, argb);
@@ -230,7 +229,7 @@ namespace Peldaria
 		/// </summary>
 		private void drawRect(Microsoft.DirectX.Direct3D.CustomVertex.TransformedColoredTextured[] verts, Sprite spr)
 		{
-			this.dev.SetTexture(0, (Microsoft.DirectX.Direct3D.Texture)spr);
+			this.dev.SetTexture(0, spr);
 			Microsoft.DirectX.GraphicsStream graphicsStream = this.vertexBuffer.Lock(0, 0, Microsoft.DirectX.Direct3D.LockFlags.None);
 			graphicsStream.Write(verts);
 			this.vertexBuffer.Unlock();
@@ -393,7 +392,7 @@ namespace Peldaria
 			PeldariaInput peldariaInput = new PeldariaInput();
 			// Fixed-step timing, one step per 16.67 ms (60 per second). nextFrame moves forward
 			// one step each time, no matter how long rendering took.
-			double nextFrame = (double)Environment.TickCount;
+			double nextFrame = Environment.TickCount;
 			float frameInterval = 16.666666f;
 			double angle = 0.0;
 			float sizeDelta = 0f;
@@ -404,10 +403,10 @@ namespace Peldaria
 			int drawTimeSum = 0;
 			while (peldariaForm.Created)
 			{
-				double now = (double)Environment.TickCount;
+				double now = Environment.TickCount;
 				// TickCount wraps to a negative value after about 24.9 days. The steps then start again
 				// from the new count, or the loop would only sleep from then on.
-				if (now < nextFrame - (double)frameInterval)
+				if (now < nextFrame - frameInterval)
 				{
 					nextFrame = now;
 				}
@@ -434,7 +433,7 @@ namespace Peldaria
 					}
 					// Rendering is skipped for steps that are already more than one interval late.
 					// The loop catches up on logic without drawing stale frames.
-					if (now < nextFrame + (double)frameInterval)
+					if (now < nextFrame + frameInterval)
 					{
 						peldaria.Begin();
 						int red = (int)(80.0 + 45.0 * Math.Sin(now / 1000.0));
@@ -469,11 +468,11 @@ namespace Peldaria
 									// rest turn with the arrow keys.
 									if (((k ^ j) & 1) == 1)
 									{
-										peldaria.DrawSprite(PeldariaForm.war[index], (float)px, (float)py, 32f + sizeDelta);
+										peldaria.DrawSprite(PeldariaForm.war[index], px, py, 32f + sizeDelta);
 									}
 									else
 									{
-										peldaria.DrawSprite(angle, PeldariaForm.war[index], (float)px, (float)py, 32f + sizeDelta);
+										peldaria.DrawSprite(angle, PeldariaForm.war[index], px, py, 32f + sizeDelta);
 									}
 								}
 							}
@@ -503,8 +502,8 @@ namespace Peldaria
 						peldariaFont2.DrawTextLine(System.Drawing.Color.FromArgb(80, 180, 200), string.Format("えふぴーえす{0}", fps));
 						peldariaFont.DrawText(System.Drawing.Color.White, string.Format("Cache:{0}", peldariaFont2.cacheCount));
 						peldariaFont2.DrawTextLine(System.Drawing.Color.White, string.Format("aaX={0}", drawTimeShown));
-						peldariaFont.DrawTextLine(System.Drawing.Color.White, string.Format("0123456789ABCDEFabcdef", new object[0]));
-						peldariaFont2.DrawTextLine(System.Drawing.Color.White, string.Format("0123456789ABCDEFabcdef", new object[0]));
+						peldariaFont.DrawTextLine(System.Drawing.Color.White, string.Format("0123456789ABCDEFabcdef"));
+						peldariaFont2.DrawTextLine(System.Drawing.Color.White, string.Format("0123456789ABCDEFabcdef"));
 						// Remembers the current height so the second font's column at x=300 starts
 						// on the same line.
 						float lastY = peldaria.LastY;
@@ -524,7 +523,7 @@ namespace Peldaria
 						peldaria.End();
 						peldaria.Present();
 					}
-					nextFrame += (double)frameInterval;
+					nextFrame += frameInterval;
 				}
 				else
 				{
@@ -586,7 +585,7 @@ namespace Peldaria
 			this.LineSpacing = fontFamily.GetLineSpacing(style);
 			// Sets CurrentSize to PixelHeight*Ascent/EmHeight. The ratio field is then set
 			// directly to 1, so CurrentSize keeps this value until Ratio is assigned again.
-			this.Ratio = 1f * (float)this.Ascent / (float)this.EmHeight;
+			this.Ratio = 1f * this.Ascent / this.EmHeight;
 			// Pixels are converted to points at 0.75 (96 dpi). For example, 16 px gives 12 pt.
 			this.font = new System.Drawing.Font(facename, pixels * 0.75f, style);
 			this.cache = new Dictionary<char, Sprite>();
@@ -606,8 +605,8 @@ namespace Peldaria
 			RectangleF bounds = array[0].GetBounds(PeldariaFont.WorkGraphics);
 			int x = (int)bounds.X;
 			int y = (int)bounds.Y;
-			int width = (int)Math.Ceiling((double)bounds.Width);
-			int height = (int)Math.Ceiling((double)bounds.Height);
+			int width = (int)Math.Ceiling(bounds.Width);
+			int height = (int)Math.Ceiling(bounds.Height);
 			// Blank glyphs such as a space measure zero. They fall back to the width of "X", and
 			// height is forced to at least 1 so a bitmap can be made.
 			if (width == 0)
@@ -635,7 +634,7 @@ namespace Peldaria
 			Bitmap bitmap = new Bitmap(rectangle.Width, rectangle.Height);
 			Graphics graphics = Graphics.FromImage(bitmap);
 			// Offset by the measured origin so the glyph's box starts at (0, 0) in the bitmap.
-			graphics.DrawString(text, this.font, PeldariaFont.WhiteBrush, (float)(-(float)rectangle.X), (float)(-(float)rectangle.Y));
+			graphics.DrawString(text, this.font, PeldariaFont.WhiteBrush, -rectangle.X, -rectangle.Y);
 			graphics.Dispose();
 			Sprite sprite = new Sprite(bitmap, 0, 0, rectangle.Width, rectangle.Height);
 			bitmap.Dispose();
@@ -650,8 +649,8 @@ namespace Peldaria
 		public float DrawChar(float x, float y, Color color, char c)
 		{
 			Sprite sprite = this.Get(c);
-			float width = (float)sprite.width * this.ratio;
-			float height = (float)sprite.height * this.ratio;
+			float width = sprite.width * this.ratio;
+			float height = sprite.height * this.ratio;
 			this.peldaria.DrawSprite(sprite, x + width / 2f, y + height / 2f, width, height, 0f, 0f, 1f, 1f, color);
 			return width;
 		}
@@ -707,7 +706,7 @@ namespace Peldaria
 				this.ratio = value;
 				// Line height and shadow offset follow this. For example, 48 px at 0.5 gives 24 px
 				// lines.
-				this.CurrentSize = (float)this.PixelHeight * value;
+				this.CurrentSize = this.PixelHeight * value;
 			}
 		}
 		public void DrawText(float x, float y, Color color, string s)
