@@ -28,7 +28,7 @@ namespace Peldaria
 		/// Half the diagonal of a unit square. The rotated DrawSprite scales by it to get the
 		/// distance from centre to corner.
 		/// </summary>
-		private float Sin45Degree = (float)Math.Sin(0.78539816339744828);
+		private float Sin45Degree = (float)Math.Sin(Math.PI / 4);
 		/// <summary>
 		/// Builds a windowed 640x480 device and sets shared render state. It then hands the device
 		/// to Sprite and PeldariaFont, which need it before any sprite or glyph is made.
@@ -185,7 +185,7 @@ namespace Peldaria
 		/// </summary>
 		public void DrawSprite(double rad, Sprite spr, float x, float y, float size, float tu, float tv, float tw, float th, Color color)
 		{
-			rad += 0.78539816339744828;
+			rad += Math.PI / 4;
 			size *= this.Sin45Degree;
 			float sinOffset = (float)(Math.Sin(rad) * size);
 			float cosOffset = (float)(Math.Cos(rad) * size);
