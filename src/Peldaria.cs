@@ -274,14 +274,14 @@ namespace Peldaria
 		/// </summary>
 		public Sprite(Bitmap bitmap, int x, int y, int w, int h)
 		{
-			Bitmap bitmap2 = new Bitmap(w, h);
-			Graphics graphics = Graphics.FromImage(bitmap2);
+			Bitmap copy = new Bitmap(w, h);
+			Graphics graphics = Graphics.FromImage(copy);
 			graphics.DrawImageUnscaled(bitmap, -x, -y);
 			graphics.Dispose();
-			this.tex = Microsoft.DirectX.Direct3D.Texture.FromBitmap(Sprite.dev, bitmap2, Microsoft.DirectX.Direct3D.Usage.None, Pool.Managed);
-			this.width = bitmap2.Width;
-			this.height = bitmap2.Height;
-			bitmap2.Dispose();
+			this.tex = Microsoft.DirectX.Direct3D.Texture.FromBitmap(Sprite.dev, copy, Microsoft.DirectX.Direct3D.Usage.None, Pool.Managed);
+			this.width = copy.Width;
+			this.height = copy.Height;
+			copy.Dispose();
 		}
 	}
 	public class Image
@@ -318,8 +318,8 @@ namespace Peldaria
 		/// device exists. This flag keeps InitResouce from making sprites too early.
 		/// </summary>
 		private static bool peldariaInit = false;
-		private static Image bmp2;
-		private static Sprite[] war;
+		private static Image sheet;
+		private static Sprite[] tiles;
 		public PeldariaForm()
 		{
 			this.InitializeComponent();
@@ -355,7 +355,7 @@ namespace Peldaria
 			}
 			try
 			{
-				PeldariaForm.bmp2 = new Image("ff1jobs.png");
+				PeldariaForm.sheet = new Image("ff1jobs.png");
 			}
 			catch (Exception ex)
 			{
@@ -363,13 +363,13 @@ namespace Peldaria
 				System.Windows.Forms.Application.Exit();
 				return;
 			}
-			PeldariaForm.bmp2.SetColorkey();
-			PeldariaForm.war = new Sprite[132];
+			PeldariaForm.sheet.SetColorkey();
+			PeldariaForm.tiles = new Sprite[132];
 			for (int i = 0; i < 12; i++)
 			{
 				for (int j = 0; j < 11; j++)
 				{
-					PeldariaForm.war[j + i * 11] = new Sprite(PeldariaForm.bmp2, j * 32, i * 32, 32, 32);
+					PeldariaForm.tiles[j + i * 11] = new Sprite(PeldariaForm.sheet, j * 32, i * 32, 32, 32);
 				}
 			}
 		}
@@ -387,8 +387,8 @@ namespace Peldaria
 			// The device exists now, so resources can be built.
 			PeldariaForm.peldariaInit = true;
 			PeldariaForm.InitResouce();
-			PeldariaFont peldariaFont = new PeldariaFont(peldaria, "Arial", 16f, System.Drawing.FontStyle.Bold);
-			PeldariaFont peldariaFont2 = new PeldariaFont(peldaria, "ＭＳ ゴシック", 48f, System.Drawing.FontStyle.Regular);
+			PeldariaFont arialFont = new PeldariaFont(peldaria, "Arial", 16f, System.Drawing.FontStyle.Bold);
+			PeldariaFont gothicFont = new PeldariaFont(peldaria, "ＭＳ ゴシック", 48f, System.Drawing.FontStyle.Regular);
 			PeldariaInput peldariaInput = new PeldariaInput();
 			// Fixed-step timing, one step per 16.67 ms (60 per second). nextFrame moves forward
 			// one step each time, no matter how long rendering took.
@@ -468,11 +468,11 @@ namespace Peldaria
 									// rest turn with the arrow keys.
 									if (((k ^ j) & 1) == 1)
 									{
-										peldaria.DrawSprite(PeldariaForm.war[index], px, py, 32f + sizeDelta);
+										peldaria.DrawSprite(PeldariaForm.tiles[index], px, py, 32f + sizeDelta);
 									}
 									else
 									{
-										peldaria.DrawSprite(angle, PeldariaForm.war[index], px, py, 32f + sizeDelta);
+										peldaria.DrawSprite(angle, PeldariaForm.tiles[index], px, py, 32f + sizeDelta);
 									}
 								}
 							}
@@ -493,32 +493,32 @@ namespace Peldaria
 						}
 						// A low-alpha black fill darkens the top half a little behind the text.
 						peldaria.DrawBoxFill(0f, 0f, 640f, 240f, System.Drawing.Color.FromArgb(16, 0, 0, 0));
-						peldariaFont.Shadow = System.Drawing.Color.FromArgb(200, 0, 0, 128);
-						peldariaFont2.Shadow = System.Drawing.Color.FromArgb(200, 0, 0, 0);
-						peldariaFont2.Ratio = 0.5f;
-						peldariaFont2.Shadowed = true;
+						arialFont.Shadow = System.Drawing.Color.FromArgb(200, 0, 0, 128);
+						gothicFont.Shadow = System.Drawing.Color.FromArgb(200, 0, 0, 0);
+						gothicFont.Ratio = 0.5f;
+						gothicFont.Shadowed = true;
 						peldaria.Origin(0f, 0f);
 						peldaria.Home();
-						peldariaFont2.DrawTextLine(System.Drawing.Color.FromArgb(80, 180, 200), string.Format("えふぴーえす{0}", fps));
-						peldariaFont.DrawText(System.Drawing.Color.White, string.Format("Cache:{0}", peldariaFont2.cacheCount));
-						peldariaFont2.DrawTextLine(System.Drawing.Color.White, string.Format("aaX={0}", drawTimeShown));
-						peldariaFont.DrawTextLine(System.Drawing.Color.White, string.Format("0123456789ABCDEFabcdef"));
-						peldariaFont2.DrawTextLine(System.Drawing.Color.White, string.Format("0123456789ABCDEFabcdef"));
+						gothicFont.DrawTextLine(System.Drawing.Color.FromArgb(80, 180, 200), string.Format("えふぴーえす{0}", fps));
+						arialFont.DrawText(System.Drawing.Color.White, string.Format("Cache:{0}", gothicFont.cacheCount));
+						gothicFont.DrawTextLine(System.Drawing.Color.White, string.Format("aaX={0}", drawTimeShown));
+						arialFont.DrawTextLine(System.Drawing.Color.White, string.Format("0123456789ABCDEFabcdef"));
+						gothicFont.DrawTextLine(System.Drawing.Color.White, string.Format("0123456789ABCDEFabcdef"));
 						// Remembers the current height so the second font's column at x=300 starts
 						// on the same line.
 						float lastY = peldaria.LastY;
-						peldariaFont.DrawTextLine(System.Drawing.Color.White, string.Format("Ascent:{0}", peldariaFont.Ascent));
-						peldariaFont.DrawTextLine(System.Drawing.Color.White, string.Format("Descent:{0}", peldariaFont.Descent));
-						peldariaFont.DrawTextLine(System.Drawing.Color.White, string.Format("EmHeight:{0}", peldariaFont.EmHeight));
-						peldariaFont.DrawTextLine(System.Drawing.Color.White, string.Format("LineSpacing:{0}", peldariaFont.LineSpacing));
-						peldariaFont.DrawTextLine(System.Drawing.Color.White, string.Format("Ratio:{0}", peldariaFont.Ratio));
+						arialFont.DrawTextLine(System.Drawing.Color.White, string.Format("Ascent:{0}", arialFont.Ascent));
+						arialFont.DrawTextLine(System.Drawing.Color.White, string.Format("Descent:{0}", arialFont.Descent));
+						arialFont.DrawTextLine(System.Drawing.Color.White, string.Format("EmHeight:{0}", arialFont.EmHeight));
+						arialFont.DrawTextLine(System.Drawing.Color.White, string.Format("LineSpacing:{0}", arialFont.LineSpacing));
+						arialFont.DrawTextLine(System.Drawing.Color.White, string.Format("Ratio:{0}", arialFont.Ratio));
 						peldaria.Origin(300f, lastY);
 						peldaria.Home();
-						peldariaFont2.DrawTextLine(System.Drawing.Color.White, string.Format("Ascent:{0}", peldariaFont2.Ascent));
-						peldariaFont2.DrawTextLine(System.Drawing.Color.White, string.Format("Descent:{0}", peldariaFont2.Descent));
-						peldariaFont2.DrawTextLine(System.Drawing.Color.White, string.Format("EmHeight:{0}", peldariaFont2.EmHeight));
-						peldariaFont2.DrawTextLine(System.Drawing.Color.White, string.Format("LineSpacing:{0}", peldariaFont2.LineSpacing));
-						peldariaFont2.DrawTextLine(System.Drawing.Color.White, string.Format("Ratio:{0}", peldariaFont2.Ratio));
+						gothicFont.DrawTextLine(System.Drawing.Color.White, string.Format("Ascent:{0}", gothicFont.Ascent));
+						gothicFont.DrawTextLine(System.Drawing.Color.White, string.Format("Descent:{0}", gothicFont.Descent));
+						gothicFont.DrawTextLine(System.Drawing.Color.White, string.Format("EmHeight:{0}", gothicFont.EmHeight));
+						gothicFont.DrawTextLine(System.Drawing.Color.White, string.Format("LineSpacing:{0}", gothicFont.LineSpacing));
+						gothicFont.DrawTextLine(System.Drawing.Color.White, string.Format("Ratio:{0}", gothicFont.Ratio));
 						peldaria.EndGraphics();
 						peldaria.End();
 						peldaria.Present();
@@ -601,8 +601,8 @@ namespace Peldaria
 		}
 		private Rectangle CharSize(string s)
 		{
-			Region[] array = PeldariaFont.WorkGraphics.MeasureCharacterRanges(s, this.font, PeldariaFont.AllRect, PeldariaFont.WorkFormat);
-			RectangleF bounds = array[0].GetBounds(PeldariaFont.WorkGraphics);
+			Region[] regions = PeldariaFont.WorkGraphics.MeasureCharacterRanges(s, this.font, PeldariaFont.AllRect, PeldariaFont.WorkFormat);
+			RectangleF bounds = regions[0].GetBounds(PeldariaFont.WorkGraphics);
 			int x = (int)bounds.X;
 			int y = (int)bounds.Y;
 			int width = (int)Math.Ceiling(bounds.Width);
